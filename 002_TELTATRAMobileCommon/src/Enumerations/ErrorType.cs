@@ -1,0 +1,11 @@
+namespace TELTATRA.MobileCommon.Enumerations
+{
+    /// <summary>
+    /// Unknown is the default value 0.
+    /// </summary>
+    public enum ErrorType
+    {
+        Unknown,
+        FeatureNotAvailableOnRuntime
+    }
+}

@@ -1,0 +1,120 @@
+using Microsoft.Win32;
+using System;
+using System.Data.SqlClient;
+using System.Windows;
+using static MiviLor.Helpers.StringConstants;
+
+namespace MiviLor.Helpers
+{
+    /// <summary>
+    /// Reads and clears values under the product's CLSID key in the 32-bit registry view.
+    /// </summary>
+    public class RegistryHelper
+    {
+        public bool TryOpenRegistrySubKey(string keyValue, string errorMessage, out RegistryKey keyResult)
+        {
+            keyResult = null;
+            try
+            {
+                // The using statement disposes the key when this method returns, so the key passed
+                // out through keyResult is already closed. Callers can rely only on the true/false
+                // result.
+                using var regkey = Registry.LocalMachine.OpenSubKey(keyValue);
+                keyResult = regkey;
+
+                return keyResult != null;
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLogEntry($@"{errorMessage} Exception:{ex}");
+                return false;
+            }
+        }
+
+        public bool TryReadRegistryForKey(string keyName, string valueName, out int result, int defaultValue = 0)
+        {
+            result = defaultValue;
+            try
+            {
+                // Returns 0 when the value is missing but the key exists. A missing key returns
+                // null, and in that case result is reset to 0 instead of defaultValue.
+                var val = Registry.GetValue(keyName, valueName, 0);
+                if (val != null)
+                {
+                    // A value that is not a DWORD, such as a string, throws here and is logged as
+                    // a failure.
+                    result = (int)val;
+                    return true;
+                }
+                result = 0;
+                return false;
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLogEntry($@"Exception occured while reading registry value for key {keyName} Exception:{ex}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Changes a value only when it reads exactly "TRUE", setting it to "FALSE". It returns
+        /// true only in that case. The value parameter is overwritten and has no effect.
+        /// </summary>
+        public bool SetWIN911Value(string valueName, string value)
+        {
+            var result = false;
+            try
+            {
+                var subKey = @"SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
+                var keyName = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
+                if (Registry.LocalMachine.OpenSubKey(subKey, true) != null)
+                {
+                    // A missing value defaults to "FALSE", so it is never created.
+                    var my_key = Registry.GetValue(keyName, valueName, "FALSE")?.ToString();
+                    if (my_key != null)
+                    {
+                        value = my_key.ToString();
+                        if (value == "TRUE")
+                        {
+                            Registry.SetValue(keyName, valueName, "FALSE");
+                            result = true;
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            return result;
+        }
+
+        public void DeleteValueName(string target)
+        {
+            try
+            {
+                var subKey = @"SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
+                var keyName = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
+                if (!string.IsNullOrEmpty(target))
+                {
+                    // The key is opened writable because DeleteValue needs write access. A missing
+                    // value is ignored because throwOnMissingValue is false.
+                    var my_big_key = Registry.LocalMachine.OpenSubKey(subKey, true);
+
+                    if (my_big_key != null)
+                    {
+                        var my_key = Registry.GetValue(keyName, target, "")?.ToString();
+                        if (my_key != null)
+                        {
+                            my_big_key.DeleteValue(target, false);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Enumerations
+{
+    /// <summary>
+    /// Relay outcome returned by relay calls; every value carries EnumMember for serialization.
+    /// </summary>
+    [DataContract]
+    public enum RelayStateType
+    {
+        [EnumMember]
+        Ok,
+        [EnumMember]
+        Reinitialize,
+        [EnumMember]
+        RefreshToken
+    }
+}
