@@ -16,7 +16,6 @@ using TELTATRA.Notifier.Mobile.Runtime.Hub.Services;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Contracts;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Enumerations;
-using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Hub;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Security;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Host;
@@ -163,7 +162,7 @@ public class ServiceManager : IServiceManager, IRelayServiceEndpointManager
             // The port is saved to settings even when the new server failed to start.
             AppSettings.UpdatePort(port);
 
-            if (!response.Succeeded) return response;
+            if (!response.Succeeded) return new GenericResult(response);
 
             _port.TryUpdate(_ => port);
 

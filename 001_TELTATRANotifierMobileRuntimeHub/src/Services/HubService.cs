@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Grpc.Core.Interceptors;
 using ProtoBuf.Grpc.Client;
 using TELTATRA.BusinessCore.Helpers;
 using TELTATRA.BusinessCore.Interfaces;

@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using Microsoft.ServiceBus;
 using Microsoft.ServiceBus.Messaging;
+using TELTATRA.Mobile.ModuleContract;
 using TELTATRA.BusinessCore.Helpers;
 using TELTATRA.BusinessCore.Interfaces;
 using TELTATRA.BusinessCore.MessageData;

@@ -7,6 +7,7 @@ namespace TELTATRA.MobileCommon.Enumerations
     {
         Large,
         Medium,
-        Small
+        Small,
+        Normal
     }
 }

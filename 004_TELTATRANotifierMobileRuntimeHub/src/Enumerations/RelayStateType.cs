@@ -13,6 +13,14 @@ namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Enumerations
         [EnumMember]
         Reinitialize,
         [EnumMember]
-        RefreshToken
+        RefreshToken,
+        [EnumMember]
+        Connected,
+        [EnumMember]
+        Disconnected,
+        [EnumMember]
+        Failed,
+        [EnumMember]
+        TokenExpired
     }
 }

@@ -8,6 +8,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackSer
     {
         Large,
         Medium,
-        Small
+        Small,
+        Normal
     }
 }

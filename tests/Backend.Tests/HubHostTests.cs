@@ -1,0 +1,148 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Grpc.Core;
+using ProtoBuf.Grpc.Client;
+using TELTATRA.BusinessCore.MessageData.Requests;
+using TELTATRA.Notifier.Mobile.Runtime.Hub.Host;
+using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto;
+using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Security;
+using TELTATRA.Notifier.Mobile.Runtime.HubCommon.ServiceContracts;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class HubHostTests : IDisposable
+    {
+        private ServiceManager _hub;
+
+        public void Dispose()
+        {
+            _hub?.Stop();
+            if (Directory.Exists(Certificate.CertificateFolder)) Directory.Delete(Certificate.CertificateFolder, true);
+        }
+
+        [Fact]
+        public void GetConnectedSitesAnswersThePort()
+        {
+            _hub = TestSupport.StartHub();
+
+            var state = Sites(ChannelCredentials.Insecure, "127.0.0.1");
+
+            Assert.Equal(TestSupport.Setting("Port"), state.PortNumber);
+        }
+
+        [Fact]
+        public async Task UpdatePortMovesTheRuntimeServer()
+        {
+            _hub = TestSupport.StartHub();
+            var oldPort = TestSupport.Setting("Port");
+            var newPort = TestSupport.FreePort();
+            TestSupport.WaitUntil(() => Answers(oldPort));
+
+            var result = await Configuration(ChannelCredentials.Insecure, "127.0.0.1").UpdatePort(newPort);
+
+            Assert.True(result.Succeeded, result.Error);
+            Assert.True(Answers(newPort));
+            Assert.False(Answers(oldPort));
+            Assert.Contains($"key=\"Port\" value=\"{newPort}\"", File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
+            Assert.Equal(newPort, Sites(ChannelCredentials.Insecure, "127.0.0.1").PortNumber);
+        }
+
+        [Fact]
+        public async Task UpdatePortToAPortInUseKeepsTheOldServer()
+        {
+            _hub = TestSupport.StartHub();
+            var oldPort = TestSupport.Setting("Port");
+            var listener = new TcpListener(IPAddress.Any, 0);
+            listener.Start();
+            TestSupport.WaitUntil(() => Answers(oldPort));
+
+            try
+            {
+                var result = await Configuration(ChannelCredentials.Insecure, "127.0.0.1")
+                    .UpdatePort(((IPEndPoint)listener.LocalEndpoint).Port);
+
+                Assert.False(result.Succeeded);
+                Assert.Contains("Failed to bind", result.Error);
+                Assert.True(Answers(oldPort));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void AfterStopNoServerAnswersAndRelaysAreRefused()
+        {
+            _hub = TestSupport.StartHub();
+            var port = TestSupport.Setting("Port");
+            TestSupport.WaitUntil(() => Answers(port));
+
+            _hub.Stop();
+
+            Assert.False(Answers(port));
+            Assert.Throws<RpcException>(() => Sites(ChannelCredentials.Insecure, "127.0.0.1", wait: false));
+            var relay = _hub.StartRelayServiceEndpoint(new RelayServiceEndpoint { RuntimeId = TestSupport.RuntimeId });
+            Assert.False(relay.Succeeded);
+            Assert.Equal("Mobile Hub Service is stopped.", relay.Error);
+        }
+
+        [Fact]
+        public void SecuredHubServesOnlyTlsClientsTrustingTheMachineCertificate()
+        {
+            Directory.CreateDirectory(Certificate.CertificateFolder);
+            var certificateFile = Path.Combine(Certificate.CertificateFolder, Certificate.CertificateFileName);
+            Process.Start(new ProcessStartInfo("openssl",
+                $"req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=localhost -out \"{certificateFile}\" -keyout \"{Path.Combine(Certificate.CertificateFolder, Certificate.KeyFileName)}\"")
+                { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+            _hub = TestSupport.StartHub(secure: true);
+
+            var state = Sites(new SslCredentials(File.ReadAllText(certificateFile)), "localhost");
+
+            Assert.Equal(TestSupport.Setting("Port"), state.PortNumber);
+            Assert.Throws<RpcException>(() => Sites(ChannelCredentials.Insecure, "127.0.0.1", wait: false));
+        }
+
+        [Fact]
+        public void SecuredHubWithoutTheMachineCertificateStopsItself()
+        {
+            var stopped = false;
+
+            _hub = TestSupport.StartHub(() => stopped = true, secure: true);
+
+            TestSupport.WaitUntil(() => stopped);
+            Assert.False(Answers(TestSupport.Setting("Port")));
+        }
+
+        private static IHubConfigurationService Configuration(ChannelCredentials credentials, string host) =>
+            new Channel(host, TestSupport.Setting("HubConfigurationServerPort"), credentials).CreateGrpcService<IHubConfigurationService>();
+
+        private static HubState Sites(ChannelCredentials credentials, string host, bool wait = true)
+        {
+            if (wait) TestSupport.WaitUntil(() => Answers(() => Configuration(credentials, host).GetConnectedSites().Wait()));
+            return Configuration(credentials, host).GetConnectedSites().GetAwaiter().GetResult().Result;
+        }
+
+        private static bool Answers(int hubPort) => Answers(() =>
+            new Channel("127.0.0.1", hubPort, ChannelCredentials.Insecure).CreateGrpcService<IHubService>()
+                .ReinforceDuplexConnection(new RequestParameter<Guid>(Guid.NewGuid())).Wait());
+
+        private static bool Answers(Action call)
+        {
+            try
+            {
+                call();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}
