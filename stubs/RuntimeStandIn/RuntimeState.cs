@@ -44,6 +44,7 @@ namespace RuntimeStandIn
             _contractExpiration = contractExpiration;
             _smallReportItems = smallReportItems;
             _seed = seed;
+            foreach (var label in seed.Labels) label.RuntimeId = runtimeId;
             foreach (var alarm in seed.Alarms)
             {
                 alarm.RuntimeId = runtimeId;
