@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds the solution and runs the tests under Mono; prints "N passed, N failed".
+# Builds the solution and runs the tests: the hub's under Mono, MiviLor's on .NET; prints "N passed, N failed".
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -12,11 +12,11 @@ mkdir -p tests/eventlog
 status=0
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   tests/Backend.Tests/bin/Release/net48/Backend.Tests.dll -noshadow | tee tests/results.txt || status=$?
+dotnet test tests/MiviLor.Tests -c Release --no-build -nologo | tee -a tests/results.txt || status=$?
 
-summary="$(grep -E 'Total: [0-9]+' tests/results.txt | tail -1)"
-total="$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")"
-errors="$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")"
-failed="$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")"
-skipped="$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")"
-echo "$((total - failed - errors - skipped)) passed, $((failed + errors)) failed"
+number() { grep -oE "$1:? +[0-9]+" tests/results.txt | awk '{ sum += $NF } END { print sum + 0 }'; }
+total="$(number Total)"
+failed="$(( $(number Failed) + $(number Errors) ))"
+skipped="$(number Skipped)"
+echo "$((total - failed - skipped)) passed, $failed failed"
 exit "$status"

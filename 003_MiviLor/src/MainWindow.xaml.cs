@@ -16,11 +16,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TELTATRA.BusinessCore;
 using TELTATRA.BusinessCore.Helpers;
 using TELTATRA.BusinessCore.Interfaces;
-using TELTATRA.BusinessCore.Security;
-using TELTATRA.Extensions;
 using MiviLor.Helpers;
 using MiviLor.Managers;
 using MiviLor.Resources;
@@ -48,6 +45,12 @@ namespace MiviLor
     private const int DefaultGrpcServerPort = 4018;
 
     #endregion
+
+    /// <summary>
+    /// Set by RuntimeServices when it starts the InTouch or the iFIX application server.
+    /// </summary>
+    public static bool inTouchApp;
+    public static bool iFixApp;
 
     #region Members/Variables
 

@@ -76,7 +76,7 @@ namespace MiviLor.Helpers
 
                 // The access rule applies only when this call creates the folder. A folder that
                 // already exists keeps its current ACL.
-                Directory.CreateDirectory(Win911LocalizationPath, writeAllowUsers);
+                writeAllowUsers.CreateDirectory(Win911LocalizationPath);
                 // Overwrites the file with the code and no newline, which ReadLine reads back
                 // as-is.
                 using var sw = File.CreateText(Win911LanguagePath);
