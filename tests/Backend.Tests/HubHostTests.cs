@@ -3,10 +3,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Grpc.Core;
 using ProtoBuf.Grpc.Client;
 using TELTATRA.BusinessCore.MessageData.Requests;
+using TELTATRA.Notifier.Mobile.Runtime.Hub;
 using TELTATRA.Notifier.Mobile.Runtime.Hub.Host;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Security;
@@ -23,6 +25,22 @@ namespace Backend.Tests
         {
             _hub?.Stop();
             if (Directory.Exists(Certificate.CertificateFolder)) Directory.Delete(Certificate.CertificateFolder, true);
+        }
+
+        [Fact]
+        public void ConsoleStartRunsTheHubUntilEnter()
+        {
+            TestSupport.UseFreePorts();
+            var port = TestSupport.Setting("Port");
+            var console = new EnterKey();
+            Console.SetIn(console);
+
+            var run = Task.Run(() => new Program().StartServiceManager(new[] { Program.ConsoleArgument }));
+            TestSupport.WaitUntil(() => Answers(port));
+            console.Press();
+
+            Assert.True(run.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(Answers(port));
         }
 
         [Fact]
@@ -117,6 +135,22 @@ namespace Backend.Tests
 
             TestSupport.WaitUntil(() => stopped);
             Assert.False(Answers(TestSupport.Setting("Port")));
+        }
+
+        /// <summary>
+        /// Console input whose line comes when the test presses Enter.
+        /// </summary>
+        private sealed class EnterKey : TextReader
+        {
+            private readonly SemaphoreSlim _pressed = new SemaphoreSlim(0);
+
+            public void Press() => _pressed.Release();
+
+            public override string ReadLine()
+            {
+                _pressed.Wait();
+                return string.Empty;
+            }
         }
 
         private static IHubConfigurationService Configuration(ChannelCredentials credentials, string host) =>

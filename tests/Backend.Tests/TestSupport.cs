@@ -47,13 +47,18 @@ namespace Backend.Tests
         /// </summary>
         public static ServiceManager StartHub(Action stop = null, bool secure = false)
         {
+            UseFreePorts(secure);
+            var hub = new ServiceManager(stop ?? (() => { }));
+            hub.Start();
+            return hub;
+        }
+
+        public static void UseFreePorts(bool secure = false)
+        {
             SetSetting("Port", FreePort().ToString());
             SetSetting("HubConfigurationServerPort", FreePort().ToString());
             SetSetting("RelayPort", FreePort().ToString());
             SetSetting("IsSecure", secure.ToString());
-            var hub = new ServiceManager(stop ?? (() => { }));
-            hub.Start();
-            return hub;
         }
 
         public static int Setting(string key) => int.Parse(Configuration().AppSettings.Settings[key].Value);
