@@ -36,11 +36,11 @@ namespace Backend.Tests
             Console.SetIn(console);
 
             var run = Task.Run(() => new Program().StartServiceManager(new[] { Program.ConsoleArgument }));
-            TestSupport.WaitUntil(() => Answers(port));
+            TestSupport.WaitUntil(() => TestSupport.Answers(port));
             console.Press();
 
             Assert.True(run.Wait(TimeSpan.FromSeconds(10)));
-            Assert.False(Answers(port));
+            Assert.False(TestSupport.Answers(port));
         }
 
         [Fact]
@@ -59,13 +59,13 @@ namespace Backend.Tests
             _hub = TestSupport.StartHub();
             var oldPort = TestSupport.Setting("Port");
             var newPort = TestSupport.FreePort();
-            TestSupport.WaitUntil(() => Answers(oldPort));
+            TestSupport.WaitUntil(() => TestSupport.Answers(oldPort));
 
             var result = await Configuration(ChannelCredentials.Insecure, "127.0.0.1").UpdatePort(newPort);
 
             Assert.True(result.Succeeded, result.Error);
-            Assert.True(Answers(newPort));
-            Assert.False(Answers(oldPort));
+            Assert.True(TestSupport.Answers(newPort));
+            Assert.False(TestSupport.Answers(oldPort));
             Assert.Contains($"key=\"Port\" value=\"{newPort}\"", File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
             Assert.Equal(newPort, Sites(ChannelCredentials.Insecure, "127.0.0.1").PortNumber);
         }
@@ -77,7 +77,7 @@ namespace Backend.Tests
             var oldPort = TestSupport.Setting("Port");
             var listener = new TcpListener(IPAddress.Any, 0);
             listener.Start();
-            TestSupport.WaitUntil(() => Answers(oldPort));
+            TestSupport.WaitUntil(() => TestSupport.Answers(oldPort));
 
             try
             {
@@ -86,7 +86,7 @@ namespace Backend.Tests
 
                 Assert.False(result.Succeeded);
                 Assert.Contains("Failed to bind", result.Error);
-                Assert.True(Answers(oldPort));
+                Assert.True(TestSupport.Answers(oldPort));
             }
             finally
             {
@@ -99,11 +99,11 @@ namespace Backend.Tests
         {
             _hub = TestSupport.StartHub();
             var port = TestSupport.Setting("Port");
-            TestSupport.WaitUntil(() => Answers(port));
+            TestSupport.WaitUntil(() => TestSupport.Answers(port));
 
             _hub.Stop();
 
-            Assert.False(Answers(port));
+            Assert.False(TestSupport.Answers(port));
             Assert.Throws<RpcException>(() => Sites(ChannelCredentials.Insecure, "127.0.0.1", wait: false));
             var relay = _hub.StartRelayServiceEndpoint(new RelayServiceEndpoint { RuntimeId = TestSupport.RuntimeId });
             Assert.False(relay.Succeeded);
@@ -134,7 +134,7 @@ namespace Backend.Tests
             _hub = TestSupport.StartHub(() => stopped = true, secure: true);
 
             TestSupport.WaitUntil(() => stopped);
-            Assert.False(Answers(TestSupport.Setting("Port")));
+            Assert.False(TestSupport.Answers(TestSupport.Setting("Port")));
         }
 
         /// <summary>
@@ -158,25 +158,8 @@ namespace Backend.Tests
 
         private static HubState Sites(ChannelCredentials credentials, string host, bool wait = true)
         {
-            if (wait) TestSupport.WaitUntil(() => Answers(() => Configuration(credentials, host).GetConnectedSites().Wait()));
+            if (wait) TestSupport.WaitUntil(() => TestSupport.Answers(() => Configuration(credentials, host).GetConnectedSites().Wait()));
             return Configuration(credentials, host).GetConnectedSites().GetAwaiter().GetResult().Result;
-        }
-
-        private static bool Answers(int hubPort) => Answers(() =>
-            new Channel("127.0.0.1", hubPort, ChannelCredentials.Insecure).CreateGrpcService<IHubService>()
-                .ReinforceDuplexConnection(new RequestParameter<Guid>(Guid.NewGuid())).Wait());
-
-        private static bool Answers(Action call)
-        {
-            try
-            {
-                call();
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
         }
     }
 }

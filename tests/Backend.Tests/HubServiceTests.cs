@@ -27,7 +27,7 @@ namespace Backend.Tests
         {
             _runtime = TestSupport.StartRuntime(_runtimePort);
             _hubService = new Channel("127.0.0.1", TestSupport.Setting("Port"), ChannelCredentials.Insecure).CreateGrpcService<IHubService>();
-            TestSupport.WaitUntil(() => _hub.GetConnectedHubs() != null && Answers());
+            TestSupport.WaitUntil(() => TestSupport.Answers(TestSupport.Setting("Port")));
         }
 
         public void Dispose()
@@ -123,18 +123,5 @@ namespace Backend.Tests
             MachineName = "127.0.0.1",
             Port = _runtimePort
         };
-
-        private bool Answers()
-        {
-            try
-            {
-                _hubService.ReinforceDuplexConnection(Guid.NewGuid()).Wait();
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
     }
 }

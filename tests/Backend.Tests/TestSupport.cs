@@ -7,6 +7,9 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Threading;
 using Grpc.Core;
+using TELTATRA.Notifier.Mobile.Runtime.HubCommon.ServiceContracts;
+using TELTATRA.BusinessCore.MessageData.Requests;
+using ProtoBuf.Grpc.Client;
 using RuntimeStandIn;
 using TELTATRA.Mobile.ModuleContract;
 using TELTATRA.Notifier.Mobile.Runtime.Hub.Host;
@@ -74,6 +77,26 @@ namespace Backend.Tests
         {
             for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(100);
             Assert.True(condition());
+        }
+
+        /// <summary>
+        /// Whether a hub's runtime server answers on the port.
+        /// </summary>
+        public static bool Answers(int hubPort) => Answers(() =>
+            new Channel("127.0.0.1", hubPort, ChannelCredentials.Insecure).CreateGrpcService<IHubService>()
+                .ReinforceDuplexConnection(new RequestParameter<Guid>(Guid.NewGuid())).Wait());
+
+        public static bool Answers(Action call)
+        {
+            try
+            {
+                call();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
