@@ -459,12 +459,12 @@ namespace MiviLor
       {        
         await LoadCertificatesInformation();
 
-        MessageBox.Show(this, string.Format(StringResources.Message_SuccessfullyConnectedTo, $"{host}:{port}"), CertificateHelper.Resources.HelperStringResources.Label_TrustRemoteMachine, MessageBoxButton.OK, MessageBoxImage.Information);
+        MessageBox.Show(this, string.Format(StringResources.Message_SuccessfullyConnectedTo, host, port), CertificateHelper.Resources.HelperStringResources.Label_TrustRemoteMachine, MessageBoxButton.OK, MessageBoxImage.Information);
       }
       else
       {
         Logger.WriteLogEntry($@"Failed test connection for '{host}:{port}': {response.Error}");
-        MessageBox.Show(this, string.Format(StringResources.Message_UnableToCommunicate, $"{host}:{port}"), StringResources.Label_UnableToCommunicate, MessageBoxButton.OK, MessageBoxImage.Error);
+        MessageBox.Show(this, string.Format(StringResources.Message_UnableToCommunicate, host, port), StringResources.Label_UnableToCommunicate, MessageBoxButton.OK, MessageBoxImage.Error);
       }
 
       IsBusy = false;
@@ -514,7 +514,7 @@ namespace MiviLor
             {
               Logger.WriteLogEntry("The user '" + UserName + "' or executing user failed SQL validation");
               StatusMessage = StringResources.Message_FailedToApplySettings;
-              MessageBox.Show(StringResources.Error_ProblemWithDB, StringResources.Label_AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+              MessageBox.Show(string.Format(StringResources.Error_ProblemWithDB, RegistryManager.SqlServer), StringResources.Label_AppName, MessageBoxButton.OK, MessageBoxImage.Error);
               return;
             }
           }
@@ -527,7 +527,7 @@ namespace MiviLor
           Logger.WriteLogEntry("No TELTATRA SQL Instance detected, skipping validation for SQL Database");
 
         //Enable "Log On As A Service" Rights
-        StatusMessage = StringResources.Message_EnablingLogOnAsService;
+        StatusMessage = string.Format(StringResources.Message_EnablingLogOnAsService, UserName);
         if (!await Task.Run(() => UpdateAccountHelper.IsUserAbleToRunService(UserName)))
         {
           Logger.WriteLogEntry("The user '" + UserName + "' failed the 'Log on as Service' enable");
@@ -551,7 +551,7 @@ namespace MiviLor
         // even if the restart fails.
         RegistryManager.SelectedUser = UserName;
 
-        StatusMessage = StringResources.Message_SuccessfullyChangedAccount;
+        StatusMessage = string.Format(StringResources.Message_SuccessfullyChangedAccount, UserName);
 
         // Restart all services using the new account
         await StartWin911Services();
