@@ -69,7 +69,8 @@ namespace RuntimeStandIn
             {
                 return Task.FromResult(_tactics.TryGetValue(id.Request, out var tactic)
                     ? new GenericResult<RuntimeResponse<BasicTacticDto>>(new RuntimeResponse<BasicTacticDto>(_runtimeId, _gatewayName, tactic))
-                    : new GenericResult<RuntimeResponse<BasicTacticDto>>(false, $"Tactic {id.Request} does not exist."));
+                    : new GenericResult<RuntimeResponse<BasicTacticDto>>(false, $"Tactic {id.Request} does not exist.")
+                        { Result = new RuntimeResponse<BasicTacticDto>(_runtimeId, _gatewayName, null) });
             }
         }
 
@@ -373,7 +374,14 @@ namespace RuntimeStandIn
             lock (_lock)
             {
                 var seedReport = _seed.Reports.FirstOrDefault(r => r.Number == request.ReportNumber);
-                if (seedReport == null) return Task.FromResult(new Response<Report>(false, $"Report {request.ReportNumber} does not exist."));
+                // The hub reads the report's own results, so a missing report still travels as a Report.
+                if (seedReport == null)
+                    return Task.FromResult(new Response<Report>(new Report(new GenericResult(false, $"Report {request.ReportNumber} does not exist."))
+                    {
+                        RuntimeId = _runtimeId,
+                        GatewayName = _gatewayName,
+                        GenericResultForAdvanced = NoAdvancedReport
+                    }));
 
                 _readReports.Add($"{request.UserId}/{seedReport.Number}");
                 var items = request.ReportSize == ReportSize.Small ? seedReport.Items.Take(_smallReportItems) : seedReport.Items;
@@ -384,7 +392,7 @@ namespace RuntimeStandIn
                     GatewayName = _gatewayName,
                     Items = items.ToList(),
                     GenericResult = new GenericResult(true),
-                    GenericResultForAdvanced = new GenericResult(false, "No advanced report is kept for this report.")
+                    GenericResultForAdvanced = NoAdvancedReport
                 };
                 return Task.FromResult(new Response<Report>(report));
             }
@@ -401,6 +409,8 @@ namespace RuntimeStandIn
             Time = DateTime.UtcNow,
             RuntimeId = _runtimeId
         };
+
+        private static GenericResult NoAdvancedReport => new GenericResult(false, "No advanced report is kept for this report.");
 
         private static Guid ReportId(SeedReport report) => new Guid(report.Number, 0, 0, new byte[8]);
 

@@ -132,9 +132,15 @@ namespace Backend.Tests
         public async Task RuntimeFailureReachesTheCaller()
         {
             var removed = await Route(() => _router.RemoveBasicTactic(Guid.NewGuid(), "operator"));
+            var tactic = await Route(() => _router.GetBasicTactic(Guid.NewGuid(), "operator"));
+            var report = await Route(() => _router.GetReport(7, "operator", TimeSpan.FromSeconds(30)));
 
             Assert.False(removed.Succeeded);
             Assert.Contains("does not exist", removed.Error);
+            Assert.False(tactic.Succeeded);
+            Assert.Contains("does not exist", tactic.Error);
+            Assert.False(report.GenericResult.Succeeded);
+            Assert.Equal("Report 7 does not exist.", report.GenericResult.Error);
         }
 
         private static Task<T> Route<T>(Func<Task<T>> call) => Route(call, TestSupport.RuntimeId);
