@@ -87,6 +87,7 @@ namespace Backend.Tests
                 Assert.False(result.Succeeded);
                 Assert.Contains("Failed to bind", result.Error);
                 Assert.True(TestSupport.Answers(oldPort));
+                Assert.Equal(oldPort, TestSupport.Setting("Port"));
             }
             finally
             {

@@ -4,8 +4,13 @@ using System.Net;
 using System.Threading.Tasks;
 using Grpc.Core;
 using ProtoBuf.Grpc.Client;
+using TELTATRA.BusinessCore.MessageData;
 using TELTATRA.BusinessCore.MessageData.Requests;
+using TELTATRA.Notifier.Mobile.Runtime.Hub;
 using TELTATRA.Notifier.Mobile.Runtime.Hub.Host;
+using TELTATRA.Notifier.Mobile.Runtime.Hub.Interfaces;
+using TELTATRA.Notifier.Mobile.Runtime.Hub.Services;
+using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Contracts;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.Enumerations;
 using TELTATRA.Notifier.Mobile.Runtime.HubCommon.ServiceContracts;
@@ -65,6 +70,10 @@ namespace Backend.Tests
             Assert.False(started.Succeeded);
             Assert.Equal(RelayStateType.Failed, started.Result);
             Assert.Empty(_hub.GetConnectedHubs());
+
+            var channels = new RecordingChannelProvider();
+            await new HubService { ChannelProvider = channels }.StartRelayServiceEndpoint(endpoint);
+            Assert.Equal(ChannelState.Shutdown, channels.Created.State);
         }
 
         [Fact]
@@ -109,6 +118,29 @@ namespace Backend.Tests
 
             Assert.Equal(202, response.StatusCode);
             Assert.Equal("PUT alarm 7", response.Body);
+        }
+
+        /// <summary>
+        /// Creates channels as the hub does and keeps the last one, which nothing registers.
+        /// </summary>
+        private sealed class RecordingChannelProvider : IChannelProvider
+        {
+            public Channel Created { get; private set; }
+            public IRelayServiceEndpointManager RelayEndpointManager { get; set; }
+
+            public GenericResult<Channel> CreateChannel(string host, int port, string pem)
+            {
+                var channel = SiteManager.Singleton.CreateChannel(host, port, pem);
+                Created = channel.Result;
+                return channel;
+            }
+
+            public Task<GenericResult<TService>> GetServiceClient<TService>(Guid runtimeId) where TService : class =>
+                throw new NotSupportedException();
+
+            public Task AddOrUpdateChannel(Guid runtimeId, ChannelInfo channel) => Task.CompletedTask;
+
+            public Task RemoveChannel(Guid runtimeId) => Task.CompletedTask;
         }
 
         private RelayServiceEndpoint Endpoint(string sharedKey) => new RelayServiceEndpoint

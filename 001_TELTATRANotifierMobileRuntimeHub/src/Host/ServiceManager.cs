@@ -159,10 +159,10 @@ public class ServiceManager : IServiceManager, IRelayServiceEndpointManager
             // listening if the new port cannot be bound.
             response = StartServer<HubService>(port);
 
-            // The port is saved to settings even when the new server failed to start.
-            AppSettings.UpdatePort(port);
-
             if (!response.Succeeded) return new GenericResult(response);
+
+            // The port is saved to settings only once the new server listens on it.
+            AppSettings.UpdatePort(port);
 
             _port.TryUpdate(_ => port);
 
@@ -308,6 +308,7 @@ public class ServiceManager : IServiceManager, IRelayServiceEndpointManager
     private GenericResult<Server> StartServer<TService>(int port)
         where TService : class, new()
     {
+        Server server = null;
         try
         {
             ServerCredentials credentials = ServerCredentials.Insecure;
@@ -323,7 +324,7 @@ public class ServiceManager : IServiceManager, IRelayServiceEndpointManager
                 credentials = credentialsResult.Result;
             }
 
-            var server = new Server
+            server = new Server
             {
                 Ports = { new ServerPort("0.0.0.0", port, credentials) }
             };
@@ -344,6 +345,9 @@ public class ServiceManager : IServiceManager, IRelayServiceEndpointManager
         }
         catch (Exception e)
         {
+            // A server that was built but did not start is killed, which releases its native
+            // handle and its reference on the gRPC environment.
+            server?.KillAsync().Wait();
             var errorMessage = $"Error starting {typeof(TService).Name}: {e.Message}";
             Logger.LogException(e, 0, errorMessage);
             return new GenericResult<Server>(false, errorMessage);

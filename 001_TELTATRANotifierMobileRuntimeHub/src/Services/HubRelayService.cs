@@ -21,7 +21,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
 
         public Task<Response<RelayStateType>> StartRelayServiceEndpoint(RelayServiceEndpoint endpoint)
         {
-            if (endpoint == null) return null;
+            if (endpoint == null) return Task.FromResult<Response<RelayStateType>>(null);
 
             var response = RelayEndpointManager.StartRelayServiceEndpoint(endpoint);
 

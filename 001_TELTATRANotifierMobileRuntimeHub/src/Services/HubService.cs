@@ -75,6 +75,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
             var testEndpointResult = await TestEndpoint(channel.Result).ConfigureAwait(false);
             if (!testEndpointResult.Succeeded)
             {
+                await channel.Result.ShutdownAsync().ConfigureAwait(false);
                 return new GenericResult<RelayStateType>(testEndpointResult)
                 {
                     Result = RelayStateType.Failed,

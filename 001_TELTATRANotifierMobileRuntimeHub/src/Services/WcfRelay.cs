@@ -158,6 +158,9 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
                 return;
             }
 
+            // Cleared before the reopen, so a new host that faults while opening leaves recovery
+            // to the retry timer instead of re-entering this handler.
+            WasWcfRelayOpened = false;
             DisposeRelayConnection();
             LogMessage(ConnectionAttempts, "Mobile WCF Relay service encountered an error. Restarting the relay service.", logType: LogType.TELTATRA_LOG_INFO);
             StartWcfRelayConnection();
