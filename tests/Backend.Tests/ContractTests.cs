@@ -64,6 +64,13 @@ namespace Backend.Tests
             Assert.Equal(TestSupport.RuntimeId, parameter.Parameter);
         }
 
+        [Fact]
+        public void EmailAddressIsValidOnlyForAWholeAddress()
+        {
+            Assert.True(new EmailAddress("night.shift@plant-a.example.com").IsValid);
+            Assert.False(new EmailAddress("call night.shift@plant-a.example.com now").IsValid);
+        }
+
         private static T RoundTrip<T>(T value)
         {
             using var stream = new MemoryStream();

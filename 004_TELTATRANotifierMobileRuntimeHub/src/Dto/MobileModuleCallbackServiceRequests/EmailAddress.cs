@@ -10,10 +10,9 @@ namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackSer
     public class EmailAddress
     {
         /// <summary>
-        /// The pattern has no anchors, so any string that contains an address-like substring
-        /// passes.
+        /// The pattern is anchored, so the whole string must be the address.
         /// </summary>
-        const string EmailValidationRegex = @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+        const string EmailValidationRegex = @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$";
 
         public EmailAddress()
         {
