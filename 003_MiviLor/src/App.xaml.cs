@@ -85,16 +85,20 @@ namespace MiviLor
 
         private void ShowErrorMessage(object s, UnobservedTaskExceptionEventArgs e)
         {
-            Logger.WriteLogEntry(e.ToString());
+            Logger.WriteLogEntry(e.Exception.ToString());
             MessageBox.Show(e.Exception.ToString());
-            // Exit codes 2 and 3 tell the two handlers apart; code 2 matches E_BAD_PARAM.
-            Current?.Shutdown(2);
+            // Exit codes 2 and 3 tell the two handlers apart; code 2 matches E_BAD_PARAM. This
+            // event comes on the finalizer thread, so the shutdown goes to the UI thread.
+            Current?.Dispatcher.InvokeAsync(() => Current.Shutdown(2));
         }
 
         private void ShowErrorMessage(object s, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            Logger.WriteLogEntry(e.ToString());
+            Logger.WriteLogEntry(e.Exception.ToString());
             MessageBox.Show(e.Exception.ToString());
+            // Handled, so the exception ends the app here with code 3 instead of going on as
+            // an unhandled one.
+            e.Handled = true;
             Current?.Shutdown(3);
         }
 

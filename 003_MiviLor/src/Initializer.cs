@@ -22,9 +22,9 @@ namespace MiviLor
     #region Page Initialization
     public static bool HasMobileHub()
     {
-      // GetValue returns null when the key itself is missing, so ToString would throw here; a
-      // missing value only yields the empty default.
-      if (!string.IsNullOrEmpty(Registry.GetValue(RegistryPath, "HUB", "").ToString()))
+      // GetValue returns null when the key itself is missing, and a missing value yields the
+      // empty default; both read as no hub.
+      if (!string.IsNullOrEmpty(Registry.GetValue(RegistryPath, "HUB", "")?.ToString()))
       {
         return true;
       }
@@ -62,7 +62,7 @@ namespace MiviLor
     {
       // The opened key is used only as an existence check, so SetValue never creates the key when
       // the product is absent.
-      RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
+      using RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
       if (Key != null)
       {
         try
@@ -84,7 +84,7 @@ namespace MiviLor
     /// </summary>
     public static bool GetLocalSystem()
     {
-      RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
+      using RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
       if(Key != null)
       {
         try
@@ -102,7 +102,7 @@ namespace MiviLor
     }
     public static bool SetLocalSystem(string Value)
     {
-      RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
+      using RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
       if (Key != null)
       {
         try
@@ -122,7 +122,7 @@ namespace MiviLor
     /// </summary>
     public static bool GetWCFSecure()
     {
-      RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
+      using RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
       if (Key != null)
       {
         try
@@ -138,7 +138,7 @@ namespace MiviLor
     }
     public static bool SetWCFSecure(string Value)
     {
-      RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
+      using RegistryKey Key = Registry.LocalMachine.OpenSubKey(RegistryProgIdPath);
       if (Key != null)
       {
         try
@@ -210,7 +210,7 @@ namespace MiviLor
       }
       if (HasRemoteWorkspace())
       {
-        ModuleList.Add("ANNOUNCER");
+        ModuleList.Add("REMOTEWORKSPACE");
       }
       return ModuleList;
     }

@@ -545,7 +545,11 @@ namespace MiviLor
 
         //Update services with new account name and password
         if (!await UpdateWin911ServiceAccounts())
+        {
+          // The services stopped above are started again, with the accounts they now have.
+          await ServiceManager.StartAllWin911Services();
           return;
+        }
 
         // The user is saved once the accounts are updated, before the restart, so it is recorded
         // even if the restart fails.

@@ -62,7 +62,8 @@ namespace MiviLor.Tests
         [Fact]
         public async Task FilesWithOtherBindingsStayAsTheyAreAndUnreadableFilesFail()
         {
-            var other = Write("Viewer.exe.config", Config.Replace("netTcpBinding", "basicHttpBinding").Replace("wsHttpBinding", "basicHttpBinding"));
+            var other = Write("Viewer.exe.config", Config.Replace("netTcpBinding", "basicHttpBinding").Replace("wsHttpBinding", "basicHttpBinding")
+                .Replace("wsDualHttpBinding", "basicHttpBinding"));
             var before = File.ReadAllText(other);
             ConfigManager.ConfigPaths = new List<string> { other };
 
@@ -71,6 +72,21 @@ namespace MiviLor.Tests
 
             ConfigManager.ConfigPaths = new List<string> { other, Write("Broken.exe.config", "<configuration>") };
             Assert.False(await ConfigManager.EditAppConfigsAsync(@"PLANT\svc-teltatra", true));
+        }
+
+        [Fact]
+        public async Task AnEndpointWithAnotherBindingIsSkippedAndTheOthersAreEdited()
+        {
+            var file = Write("Dispatcher.exe.config", Config
+                .Replace("<services>", @"<services><service name=""Metadata""><endpoint address=""mex"" binding=""mexHttpBinding"" contract=""IMetadataExchange"" /></service>")
+                .Replace("<client>", @"<client><endpoint address=""http://localhost/mex"" binding=""mexHttpBinding"" contract=""IMetadataExchange"" />"));
+            ConfigManager.ConfigPaths = new List<string> { file };
+
+            Assert.True(await ConfigManager.EditAppConfigsAsync(@"PLANT\svc-teltatra", true));
+            var secure = XDocument.Load(file);
+            Assert.Equal("NetTcpBinding_Secure", Endpoint(secure, "services/service[@name='Dispatcher']/endpoint").Attribute("bindingConfiguration").Value);
+            Assert.Equal("WsHttpBinding_Secure", Endpoint(secure, "client/endpoint[@contract='INavigation']").Attribute("bindingConfiguration").Value);
+            Assert.Null(Endpoint(secure, "client/endpoint[@contract='IMetadataExchange']").Element("identity"));
         }
 
         private string Write(string name, string content)

@@ -66,11 +66,12 @@ namespace MiviLor.Helpers
             Logger.WriteLogEntry("Writing culture code to ProgramData");
             try
             {
-                // Grants Builtin Users Modify on the folder, so that non-admin accounts can later
-                // rewrite the language file.
+                // Grants Builtin Users Modify on the folder and, by inheritance, on the files in it,
+                // so that non-admin accounts can later rewrite the language file.
                 var writeAllowUsers = new DirectorySecurity();
                 var usersAllow = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
-                    FileSystemRights.Modify, AccessControlType.Allow);
+                    FileSystemRights.Modify, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+                    PropagationFlags.None, AccessControlType.Allow);
 
                 writeAllowUsers.AddAccessRule(usersAllow);
 

@@ -16,10 +16,8 @@ namespace MiviLor.Helpers
             keyResult = null;
             try
             {
-                // The using statement disposes the key when this method returns, so the key passed
-                // out through keyResult is already closed. Callers can rely only on the true/false
-                // result.
-                using var regkey = Registry.LocalMachine.OpenSubKey(keyValue);
+                // The key passed out through keyResult stays open; the caller disposes it.
+                var regkey = Registry.LocalMachine.OpenSubKey(keyValue);
                 keyResult = regkey;
 
                 return keyResult != null;
@@ -36,9 +34,9 @@ namespace MiviLor.Helpers
             result = defaultValue;
             try
             {
-                // Returns 0 when the value is missing but the key exists. A missing key returns
-                // null, and in that case result is reset to 0 instead of defaultValue.
-                var val = Registry.GetValue(keyName, valueName, 0);
+                // Returns defaultValue when the value is missing but the key exists. A missing key
+                // returns null, and result then stays defaultValue.
+                var val = Registry.GetValue(keyName, valueName, defaultValue);
                 if (val != null)
                 {
                     // A value that is not a DWORD, such as a string, throws here and is logged as
@@ -46,7 +44,7 @@ namespace MiviLor.Helpers
                     result = (int)val;
                     return true;
                 }
-                result = 0;
+                result = defaultValue;
                 return false;
             }
             catch (Exception ex)
@@ -99,7 +97,7 @@ namespace MiviLor.Helpers
                 {
                     // The key is opened writable because DeleteValue needs write access. A missing
                     // value is ignored because throwOnMissingValue is false.
-                    var my_big_key = Registry.LocalMachine.OpenSubKey(subKey, true);
+                    using var my_big_key = Registry.LocalMachine.OpenSubKey(subKey, true);
 
                     if (my_big_key != null)
                     {

@@ -133,18 +133,21 @@ namespace MiviLor.Managers
                 return false;
             }
 
+            var changed = false;
             foreach (var service in services.Elements("service"))
             {
-                // Only the first endpoint of each service is rewritten. A false result stops the
-                // loop, but services already handled keep their new values in memory and are
-                // written out if the clients changed.
+                // Only the first endpoint of each service is rewritten. A service whose endpoint
+                // has another binding is skipped, and the section reports a change if any service
+                // was rewritten.
                 if (!SetBindingConfiguration(service.Element("endpoint"), wcfSecure))
                 {
-                    return false;
+                    continue;
                 }
+
+                changed = true;
             }
 
-            return true;
+            return changed;
         }
 
         private static bool EnableWcfSecureClients(XDocument configFile, bool wcfSecure, string targetUserName = "")
@@ -155,22 +158,25 @@ namespace MiviLor.Managers
                 return false;
             }
 
+            var changed = false;
             foreach (var endpoint in client.Elements("endpoint"))
             {
                 // The binding is switched before the identity, so an endpoint with an unknown
-                // binding stops the loop with its identity untouched.
+                // binding is skipped with its identity untouched.
                 if (!SetBindingConfiguration(endpoint, wcfSecure))
                 {
-                    return false;
+                    continue;
                 }
 
                 if (!SetIdentity(endpoint, wcfSecure, targetUserName))
                 {
-                    return false;
+                    continue;
                 }
+
+                changed = true;
             }
 
-            return true;
+            return changed;
         }
 
         private static bool SetBindingConfiguration(XElement endpoint, bool wcfSecure)

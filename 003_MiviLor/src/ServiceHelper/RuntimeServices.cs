@@ -78,20 +78,27 @@ namespace MiviLor.ServiceHelper
         }
         if (string.IsNullOrEmpty(TargetModuleName) == false)
         {
-          var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
+          using var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
           try
           {
             // Reading Status throws when the service does not exist, and the catch then counts it
             // as handled.
             if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Running)
             {
-              rpcModule.Stop();
-              System.TimeSpan Delay = new System.TimeSpan(0, 0, 90);
-              // WaitForStatus throws a timeout after 90 seconds; the catch then logs "not running"
-              // but still counts the service as handled.
-              rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, Delay);
-              Logger.WriteLogEntry("Stopping runtime service '" + TargetModuleName + "'");
-              ServiceCount -= 1;
+              try
+              {
+                rpcModule.Stop();
+                System.TimeSpan Delay = new System.TimeSpan(0, 0, 90);
+                // WaitForStatus throws a timeout after 90 seconds; the service is then not counted
+                // as handled.
+                rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, Delay);
+                Logger.WriteLogEntry("Stopping runtime service '" + TargetModuleName + "'");
+                ServiceCount -= 1;
+              }
+              catch (System.Exception)
+              {
+                Logger.WriteLogEntry("Runtime service '" + TargetModuleName + "' failed to stop!");
+              }
             }
             else
             {
@@ -194,35 +201,43 @@ namespace MiviLor.ServiceHelper
         }
         if (string.IsNullOrEmpty(TargetModuleName) == false)
         {
-          var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
-          // A running service is decremented here and the else branch below logs it as already
-          // running.
-          if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Running)
+          using var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
+          // Reading Status throws when the service does not exist; the outer catch logs it as not
+          // started and the batch goes on with the next module.
+          try
           {
-            ServiceCount -= 1;
-          }
-          // Services in other states, such as StartPending or Paused, are neither started nor
-          // counted, which leaves the batch failing.
-          if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
-          {
-            try
+            // A running service is decremented here and the else branch below logs it as already
+            // running.
+            if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Running)
             {
-              rpcModule.Start();
-              System.TimeSpan Delay = new System.TimeSpan(0,0,90);
-              rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, Delay);
-              Logger.WriteLogEntry("Starting runtime service '" + TargetModuleName + "'");
+              ServiceCount -= 1;
             }
-            catch (System.Exception)
+            // Services in other states, such as StartPending or Paused, are neither started nor
+            // counted, which leaves the batch failing.
+            if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
             {
-              Logger.WriteLogEntry("Runtime service '"+TargetModuleName+"' failed to start!");
+              try
+              {
+                rpcModule.Start();
+                System.TimeSpan Delay = new System.TimeSpan(0,0,90);
+                rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, Delay);
+                Logger.WriteLogEntry("Starting runtime service '" + TargetModuleName + "'");
+                // Only a service that reached Running counts toward success.
+                ServiceCount -= 1;
+              }
+              catch (System.Exception)
+              {
+                Logger.WriteLogEntry("Runtime service '"+TargetModuleName+"' failed to start!");
+            }
+            }
+            else
+            {
+              Logger.WriteLogEntry("Runtime service '" + TargetModuleName + "' appears to already be running");
+            }
           }
-          // Decremented even when the start fails or times out, so a failed start still counts
-          // toward success.
-          ServiceCount -= 1;
-          }
-          else
+          catch (System.Exception)
           {
-            Logger.WriteLogEntry("Runtime service '" + TargetModuleName + "' appears to already be running");
+            Logger.WriteLogEntry("Runtime service '"+TargetModuleName+"' failed to start!");
           }
         }
       }
@@ -340,11 +355,16 @@ namespace MiviLor.ServiceHelper
               try
               {
                 // InvokeMethod returns the WMI status code rather than throwing for many failures,
-                // and that return value is ignored here, so a rejected change is still counted as
-                // done.
-                o.InvokeMethod("Change", oArgs);
-                Logger.WriteLogEntry("Changing 'Identity' for runtime service '" + TargetModuleName + "'");
-                ServiceCount -= 1;
+                // so only a return value of 0 counts the change as done.
+                if (System.Convert.ToUInt32(o.InvokeMethod("Change", oArgs)) == 0)
+                {
+                  Logger.WriteLogEntry("Changing 'Identity' for runtime service '" + TargetModuleName + "'");
+                  ServiceCount -= 1;
+                }
+                else
+                {
+                  Logger.WriteLogEntry("Failed to change 'Identity' for runtime service '" + TargetModuleName + "'");
+                }
               }
               catch (System.Exception)
               {

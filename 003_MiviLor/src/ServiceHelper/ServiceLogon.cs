@@ -127,13 +127,12 @@ namespace MiviLor.ServiceHelper
         LookupAccountName(String.Empty, accountName, sid, ref sidSize, domainName, ref nameSize, ref accountType);
 
         domainName = new StringBuilder(nameSize);
-        // Memory comes from AllocHGlobal but is released with FreeSid below, and on the
-        // lookup-failure path it is never released.
+        // Memory comes from AllocHGlobal and is released with FreeHGlobal below, on both paths.
         sid = Marshal.AllocHGlobal(sidSize);
 
         if (!LookupAccountName(String.Empty, accountName, sid, ref sidSize, domainName, ref nameSize, ref accountType))
         {
-          ret = GetLastError();
+          ret = Marshal.GetLastWin32Error();
           sSubKey = "LookupAccountName failed: " + ret.ToString();
         }
         else
@@ -146,7 +145,7 @@ namespace MiviLor.ServiceHelper
           int CountOfRights = 0;
 
           LSA_OBJECT_ATTRIBUTES objectAttributes = CreateLSAObject();
-          ret = LsaNtStatusToWinError(Convert.ToInt32(LsaOpenPolicy(ref systemName, ref objectAttributes, Access, out policyHandle)));
+          ret = LsaNtStatusToWinError(unchecked((int)LsaOpenPolicy(ref systemName, ref objectAttributes, Access, out policyHandle)));
           if (ret != 0)
           {
             sSubKey = string.Format("OpenPolicy failed: {0}.", ret);
@@ -167,17 +166,17 @@ namespace MiviLor.ServiceHelper
             {
               LSA_UNICODE_STRING MyLsaUnicodeStr = (LSA_UNICODE_STRING)Marshal.PtrToStructure(new IntPtr(LsaUnicodeStrPtr), 
                                                                                                typeof(LSA_UNICODE_STRING));
-              // PtrToStringAuto reads up to a terminating null and ignores the Length field.
-              string getRight = Marshal.PtrToStringAuto(MyLsaUnicodeStr.Buffer);
+              // Length is in bytes, so the string holds Length / 2 characters and needs no null.
+              string getRight = Marshal.PtrToStringUni(MyLsaUnicodeStr.Buffer, MyLsaUnicodeStr.Length / UnicodeEncoding.CharSize);
               rightsList.Add(getRight);
               LsaUnicodeStrPtr += Marshal.SizeOf(MyLsaUnicodeStr);
             }
             
             LsaClose(policyHandle);
           }
-
-          FreeSid(sid);
         }
+
+        Marshal.FreeHGlobal(sid);
 
         if (ret > 0)
         {
@@ -211,7 +210,7 @@ namespace MiviLor.ServiceHelper
 
         if (!LookupAccountName(String.Empty, accountName, sid, ref sidSize, domainName, ref nameSize, ref accountType))
         {
-          ret = GetLastError();
+          ret = Marshal.GetLastWin32Error();
           sSubKey = string.Format("LookupAccountName failed: {0}", ret);
         }
         else
@@ -244,6 +243,7 @@ namespace MiviLor.ServiceHelper
             privileges[0].MaximumLength = (UInt16)((privilegeName.Length + 1) * UnicodeEncoding.CharSize);
 
             ret = LsaNtStatusToWinError(Convert.ToInt32(LsaAddAccountRights(policyHandle, sid, privileges, 1)));
+            Marshal.FreeHGlobal(privileges[0].Buffer);
             if (ret != 0)
             {
               sSubKey = string.Format("LsaAddAccountRights failed: {0}", ret);
@@ -251,9 +251,9 @@ namespace MiviLor.ServiceHelper
 
             LsaClose(policyHandle);
           }
-
-          FreeSid(sid);
         }
+
+        Marshal.FreeHGlobal(sid);
 
         // LookupAccountName errors and mapped LSA errors are all positive, so any failure gives a
         // value above zero.
