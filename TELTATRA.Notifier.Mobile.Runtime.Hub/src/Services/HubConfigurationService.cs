@@ -19,7 +19,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
         /// <summary>
         /// Defaults to the shared site manager; settable so another provider can be supplied.
         /// </summary>
-        public IChannelProvider ContextProvider { get; set; } = SiteManager.Singleton;
+        public IChannelProvider ChannelProvider { get; set; } = SiteManager.Singleton;
         public ILogger Logger { get; set; } = new RuntimeLogger();
 
         public async Task<GenericResult> UpdatePort(RequestParameter<int> port)
@@ -28,7 +28,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
             {
                 // The new port is passed straight through; any exception it throws is logged and
                 // returned as an Error result below.
-                return await ContextProvider.RelayEndpointManager.UpdatePort(port.Parameter);
+                return await ChannelProvider.RelayEndpointManager.UpdatePort(port.Parameter);
             }
             catch (Exception exception)
             {
@@ -47,8 +47,8 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
             {
                 // Both values are read one after the other without a lock, so the port may change
                 // between the two calls.
-                var connectedSites = ContextProvider.RelayEndpointManager.GetConnectedHubs();
-                var portNumber = ContextProvider.RelayEndpointManager.GetPort();
+                var connectedSites = ChannelProvider.RelayEndpointManager.GetConnectedHubs();
+                var portNumber = ChannelProvider.RelayEndpointManager.GetPort();
 
                 return Task.FromResult(new GenericResult<HubState>
                 {

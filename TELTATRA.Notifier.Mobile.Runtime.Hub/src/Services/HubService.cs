@@ -61,10 +61,10 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
                 return null;
             }
 
-            var channel = ChannelProvider.CreateChannel(relayServiceEndpoint.MachineName, relayServiceEndpoint.Port, relayServiceEndpoint.Pem);
-            if (!channel.Succeeded)
+            var channelResult = ChannelProvider.CreateChannel(relayServiceEndpoint.MachineName, relayServiceEndpoint.Port, relayServiceEndpoint.Pem);
+            if (!channelResult.Succeeded)
             {
-                return new GenericResult<RelayStateType>(channel)
+                return new GenericResult<RelayStateType>(channelResult)
                 {
                     Result = RelayStateType.Failed,
                 };
@@ -72,10 +72,10 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
 
             // Proves the runtime is reachable over the secure channel before any relay resources
             // are opened.
-            var testEndpointResult = await TestEndpoint(channel.Result).ConfigureAwait(false);
+            var testEndpointResult = await TestEndpoint(channelResult.Result).ConfigureAwait(false);
             if (!testEndpointResult.Succeeded)
             {
-                await channel.Result.ShutdownAsync().ConfigureAwait(false);
+                await channelResult.Result.ShutdownAsync().ConfigureAwait(false);
                 return new GenericResult<RelayStateType>(testEndpointResult)
                 {
                     Result = RelayStateType.Failed,
@@ -87,7 +87,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
             {
                 // The channel was never registered, so it is shut down here to avoid leaving it
                 // open.
-                await channel.Result.ShutdownAsync().ConfigureAwait(false);
+                await channelResult.Result.ShutdownAsync().ConfigureAwait(false);
                 return response;
             }
 
@@ -96,7 +96,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
                 relayServiceEndpoint.RuntimeId, new ChannelInfo(relayServiceEndpoint.MachineName,
                 relayServiceEndpoint.Port,
                 relayServiceEndpoint.Pem,
-                channel.Result));
+                channelResult.Result));
 
             return response;
         }

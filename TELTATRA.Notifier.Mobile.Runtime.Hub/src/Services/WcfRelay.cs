@@ -81,8 +81,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
                 return RelayStateType.TokenExpired;
             }
 
-            var hostValue = _serviceHost.Value;
-            return hostValue?.State == System.ServiceModel.CommunicationState.Opened ? RelayStateType.Connected : RelayStateType.Failed;
+            return _serviceHost.Value?.State == System.ServiceModel.CommunicationState.Opened ? RelayStateType.Connected : RelayStateType.Failed;
         }
 
         public GenericResult<RelayStateType> Start()
@@ -191,21 +190,19 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
 
         private void SetUpWcfRelay()
         {
-            var runtimeIdGuid = _configuration.RuntimeId;
-
             var serviceBinding = new NetTcpRelayBinding
             {
                 SendTimeout = _configuration.SendTimeout,
                 ReceiveTimeout = _configuration.ReceiveTimeout,
             };
 
-            var config = new System.ServiceModel.ServiceHost(typeof(CloudToRuntimeRouterService));
-            config.AddServiceEndpoint(
+            var serviceHost = new System.ServiceModel.ServiceHost(typeof(CloudToRuntimeRouterService));
+            serviceHost.AddServiceEndpoint(
                 typeof (IMobileModule),
                 serviceBinding,
                 ServiceBusEnvironment.CreateServiceUri("sb",
                 _configuration.Namespace,
-                runtimeIdGuid.ToString()))
+                _configuration.RuntimeId.ToString()))
                 .Behaviors.Add(new TransportClientEndpointBehavior
                 {
                     TokenProvider = TokenProvider.CreateSharedAccessSignatureTokenProvider(
@@ -219,12 +216,12 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
 
             // The status behavior is added to every endpoint so all of them raise the same Online,
             // Offline and Connecting events.
-            foreach (var endPoint in config.Description.Endpoints)
+            foreach (var endPoint in serviceHost.Description.Endpoints)
             {
                 endPoint.Behaviors.Add(statusBehavior);
             }
 
-            config.Faulted += HandleServiceHostFaulted;
+            serviceHost.Faulted += HandleServiceHostFaulted;
 
             // If a host is already stored, the old connection is torn down before the new one
             // replaces it.
@@ -235,7 +232,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.Hub.Services
                     DisposeRelayConnection();
                 }
 
-                return config;
+                return serviceHost;
             });
 
             _statusBehavior.TryUpdate(current =>
