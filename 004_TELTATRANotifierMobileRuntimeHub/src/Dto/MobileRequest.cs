@@ -2,7 +2,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto
 {
-    #region TypeS
+    #region Types
     /// <summary>
     /// Wraps any request payload with the caller's user id so one envelope shape serves every call.
     /// The member order numbers are the wire tags and must stay stable.

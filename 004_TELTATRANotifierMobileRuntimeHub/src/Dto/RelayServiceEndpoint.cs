@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto
 {
-    #region TypeS
+    #region Types
 
     /// <summary>
     /// Connection details for reaching one runtime through a relay, keyed by RuntimeId. The order

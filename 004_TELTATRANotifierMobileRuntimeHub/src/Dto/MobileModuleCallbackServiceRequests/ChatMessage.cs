@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackServiceRequests
 {
-    #region TypeS
+    #region Types
     /// <summary>
     /// One chat post, addressed by channel and message id and tagged with its origin runtime and
     /// gateway.

@@ -36,9 +36,7 @@ namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackSer
 
         private bool ValidateEmail(string email)
         {
-            // IsNullOrWhiteSpace already covers the null and empty cases, so whitespace-only input
-            // returns false before the regex runs.
-            if (string.IsNullOrEmpty(email) || string.IsNullOrWhiteSpace(email)) return false;
+            if (string.IsNullOrWhiteSpace(email)) return false;
             return Regex.IsMatch(email, EmailValidationRegex);
         }
     }

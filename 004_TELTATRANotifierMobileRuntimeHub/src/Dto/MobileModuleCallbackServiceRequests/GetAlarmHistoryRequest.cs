@@ -2,7 +2,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackServiceRequests
 {
-    #region Typeds
+    #region Types
 
     /// <summary>
     /// Requests one page of history for a single alarm lifetime.

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackServiceRequests
 {
-    #region TypesS
+    #region Types
 
     /// <summary>
     /// Fetches one alarm by id for a user.

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace TELTATRA.Notifier.Mobile.Runtime.HubCommon.Dto.MobileModuleCallbackServiceRequests
 {
-    #region Typests
+    #region Types
 
     /// <summary>
     /// Fetches one page of an existing summary by its id.
