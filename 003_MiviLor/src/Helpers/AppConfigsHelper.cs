@@ -105,7 +105,7 @@ namespace MiviLor.Helpers
                             {
                                 returnResult++;
                             }
-                            if (targetConfigFile.Contains(ModulePathMap[AppKeyV7Iporter]))
+                            if (targetConfigFile.Contains(ModulePathMap[AppKeyV7Importer]))
                             {
                                 returnResult++;
                             }

@@ -25,7 +25,7 @@ namespace MiviLor.Helpers
         public const string AppKeyActivate = "ACTIVATE";
         public const string AppKeyIsActive = "ISACTIVE";
         public const string AppKeyStandby = "STANDBY";
-        public const string AppKeyV7Iporter = "V7IMPORTER";
+        public const string AppKeyV7Importer = "V7IMPORTER";
 
         /// <summary>
         /// This is a mutable static field, so any code that assigns it changes the fallback install
@@ -49,7 +49,7 @@ namespace MiviLor.Helpers
             AppKeyActivate,
             AppKeyIsActive,
             AppKeyStandby,
-            AppKeyV7Iporter,
+            AppKeyV7Importer,
             AppKeyAnnouncer,
             AppKeyRemoteWorkspace,
             AppKeyOperatorWS,
@@ -88,7 +88,7 @@ namespace MiviLor.Helpers
             { AppKeyActivate, @"\Standby Activate\Activate.exe.config" },
             { AppKeyIsActive, @"\Standby Activate\IsActive.exe.config" },
             { AppKeyStandby, @"\Standby Activate\Standby.exe.config" },
-            { AppKeyV7Iporter, @"\V7 Importer\V7 Importer.exe.config" },
+            { AppKeyV7Importer, @"\V7 Importer\V7 Importer.exe.config" },
             { AppKeyRemoteWorkspace, @"\TELTATRA Workspace\TELTATRA.Navigation.UI.WPF.exe.config" },
             { AppKeyAnnouncer, @"\Announcer\Announcer.exe.config" },
             { AppKeyOperatorWS, @"\Operator Workspace\TELTATRA.OperatorWorkspace.exe.config" },
