@@ -55,10 +55,10 @@ namespace MiviLor
             {
                 if (args[1] == "CreateCertificate")
                 {
-                    var multiCer = new MachineCertificateManager();
+                    var machineCertificateManager = new MachineCertificateManager();
                     // Runs on the thread pool and blocks, so a continuation resumed on the UI
                     // dispatcher cannot deadlock the wait.
-                    var result = Task.Run(() => multiCer.ResetCertificate(false)).GetAwaiter().GetResult();
+                    var result = Task.Run(() => machineCertificateManager.ResetCertificate(false)).GetAwaiter().GetResult();
                     Current.Shutdown(result.Succeeded ? E_SUCCESS : E_EXCEPTION);
                 }
                 else

@@ -345,7 +345,7 @@ namespace MiviLor
       });
     }
 
-    private bool HandleClientCertificateValidation(X509Certificate2 clientCertificate, X509Chain arg2, System.Net.Security.SslPolicyErrors arg3)
+    private bool HandleClientCertificateValidation(X509Certificate2 clientCertificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
     {
       // Runs during the TLS handshake of every client connection, off the UI thread. Returning
       // false rejects the connection. A certificate already trusted under the same thumbprint
@@ -365,9 +365,9 @@ namespace MiviLor
       var info = $"Subject {certificate.Name}\nValid to {certificate.ExpireDate}\nThumbprint {certificate.Thumbprint}";
 
       // Open dialog to trust certificate. 
-      var showDialog = Dispatcher.InvokeAsync(() => new TrustCertificateDialog(null, info, this).ShowDialog(), System.Windows.Threading.DispatcherPriority.Send).Result;
+      var dialogResult = Dispatcher.InvokeAsync(() => new TrustCertificateDialog(null, info, this).ShowDialog(), System.Windows.Threading.DispatcherPriority.Send).Result;
 
-      if (showDialog != true)
+      if (dialogResult != true)
         return false;
 
       // Mark certificate as trusted.      
@@ -698,10 +698,10 @@ namespace MiviLor
     private async void ResetCertificateOnClick(object sender, RoutedEventArgs e)
     {
       IsBusy = true;
-      var machineCertificate = new MachineCertificateManager();
+      var machineCertificateManager = new MachineCertificateManager();
       // The details are reloaded below whatever the outcome. Services are restarted only after a
       // successful reset, and only once the message box is closed.
-      var response = await Task.Run(() => machineCertificate.ResetCertificate(true));
+      var response = await Task.Run(() => machineCertificateManager.ResetCertificate(true));
 
       await LoadMachineCertificateDetails();
 

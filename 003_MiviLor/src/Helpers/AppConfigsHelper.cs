@@ -33,8 +33,8 @@ namespace MiviLor.Helpers
             // The "HUB" value is the base folder for the two MobileHub config files; their map
             // entries have no leading backslash, so this value is used as the prefix exactly as
             // read.
-            var registrypath = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}", "HUB", "")?.ToString();
-            var win911PathWow = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}", "INS", "")?.ToString();
+            var mobileHubPath = Microsoft.Win32.Registry.GetValue(FULL_KEY, "HUB", "")?.ToString();
+            var win911PathWow = Microsoft.Win32.Registry.GetValue(FULL_KEY, "INS", "")?.ToString();
             // Falls back to the default install folder when "INS" is missing or lacks "\TELTATRA",
             // so the LastIndexOf below always finds a match and never returns -1.
             if (string.IsNullOrWhiteSpace(win911PathWow) || !win911PathWow.Contains(@"\TELTATRA"))
@@ -46,11 +46,11 @@ namespace MiviLor.Helpers
             // Software" becomes "C:\Apps", the folder that holds the workspace and announcer
             // modules.
             var lastSlashIndex = win911PathWow.LastIndexOf(@"\TELTATRA");
-            var win911MobileHubPath = win911PathWow.Substring(0, lastSlashIndex);
+            var win911ParentPath = win911PathWow.Substring(0, lastSlashIndex);
 
             // After the fallback above, win911PathWow is never empty here, so the loop always
             // runs.
-            if (!string.IsNullOrEmpty(win911PathWow) || !string.IsNullOrEmpty(registrypath))
+            if (!string.IsNullOrEmpty(win911PathWow) || !string.IsNullOrEmpty(mobileHubPath))
             {
                 foreach (var targetFile in targetFilelist)
                 {
@@ -67,11 +67,11 @@ namespace MiviLor.Helpers
                             case AppKeyRemoteWorkspace:
                             case AppKeyAnnouncer:
                             case AppKeyOperatorWS:
-                                targetConfigFile = win911MobileHubPath + ModulePathMap[targetFile];
+                                targetConfigFile = win911ParentPath + ModulePathMap[targetFile];
                                 break;
                             case AppKeyConfigMobileHub:
                             case AppKeyMobileHub:
-                                targetConfigFile = registrypath + ModulePathMap[targetFile];
+                                targetConfigFile = mobileHubPath + ModulePathMap[targetFile];
                                 break;
                             default:
                                 targetConfigFile = win911PathWow + ModulePathMap[targetFile];
@@ -179,10 +179,9 @@ namespace MiviLor.Helpers
         /// </summary>
         public static bool EnableWCFSecure(string configFileName, bool wcfSecure, string targetUserName = "")
         {
+            // XDocument.Load throws for a missing or malformed file, so the error reaches the
+            // caller.
             var configFile = XDocument.Load(configFileName);
-            // XDocument.Load throws rather than returning null, so a missing or malformed file
-            // raises an error to the caller.
-            if (configFile == null) return false;
 
             var servicesUpdated = EnableWCFSecureServices(configFile, wcfSecure);
             if (servicesUpdated)

@@ -17,8 +17,7 @@ namespace MiviLor.Helpers
             try
             {
                 // The key passed out through keyResult stays open; the caller disposes it.
-                var regkey = Registry.LocalMachine.OpenSubKey(keyValue);
-                keyResult = regkey;
+                keyResult = Registry.LocalMachine.OpenSubKey(keyValue);
 
                 return keyResult != null;
             }
@@ -63,18 +62,16 @@ namespace MiviLor.Helpers
             var result = false;
             try
             {
-                var subKey = @"SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
-                var keyName = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
-                if (Registry.LocalMachine.OpenSubKey(subKey, true) != null)
+                if (Registry.LocalMachine.OpenSubKey(BASE_KEY, true) != null)
                 {
                     // A missing value defaults to "FALSE", so it is never created.
-                    var my_key = Registry.GetValue(keyName, valueName, "FALSE")?.ToString();
-                    if (my_key != null)
+                    var currentValue = Registry.GetValue(FULL_KEY, valueName, "FALSE")?.ToString();
+                    if (currentValue != null)
                     {
-                        value = my_key.ToString();
+                        value = currentValue;
                         if (value == "TRUE")
                         {
-                            Registry.SetValue(keyName, valueName, "FALSE");
+                            Registry.SetValue(FULL_KEY, valueName, "FALSE");
                             result = true;
                         }
                     }
@@ -91,20 +88,18 @@ namespace MiviLor.Helpers
         {
             try
             {
-                var subKey = @"SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
-                var keyName = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Classes\CLSID\{28348216-4658-427C-AD63-EBADD20F1ED2}";
                 if (!string.IsNullOrEmpty(target))
                 {
                     // The key is opened writable because DeleteValue needs write access. A missing
                     // value is ignored because throwOnMissingValue is false.
-                    using var my_big_key = Registry.LocalMachine.OpenSubKey(subKey, true);
+                    using var productKey = Registry.LocalMachine.OpenSubKey(BASE_KEY, true);
 
-                    if (my_big_key != null)
+                    if (productKey != null)
                     {
-                        var my_key = Registry.GetValue(keyName, target, "")?.ToString();
-                        if (my_key != null)
+                        var currentValue = Registry.GetValue(FULL_KEY, target, "")?.ToString();
+                        if (currentValue != null)
                         {
-                            my_big_key.DeleteValue(target, false);
+                            productKey.DeleteValue(target, false);
                         }
                     }
                 }

@@ -78,20 +78,20 @@ namespace MiviLor.ServiceHelper
         }
         if (string.IsNullOrEmpty(TargetModuleName) == false)
         {
-          using var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
+          using var serviceController = new System.ServiceProcess.ServiceController(TargetModuleName);
           try
           {
             // Reading Status throws when the service does not exist, and the catch then counts it
             // as handled.
-            if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Running)
+            if (serviceController.Status == System.ServiceProcess.ServiceControllerStatus.Running)
             {
               try
               {
-                rpcModule.Stop();
+                serviceController.Stop();
                 System.TimeSpan Delay = new System.TimeSpan(0, 0, 90);
                 // WaitForStatus throws a timeout after 90 seconds; the service is then not counted
                 // as handled.
-                rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, Delay);
+                serviceController.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, Delay);
                 Logger.WriteLogEntry("Stopping runtime service '" + TargetModuleName + "'");
                 ServiceCount -= 1;
               }
@@ -201,26 +201,26 @@ namespace MiviLor.ServiceHelper
         }
         if (string.IsNullOrEmpty(TargetModuleName) == false)
         {
-          using var rpcModule = new System.ServiceProcess.ServiceController(TargetModuleName);
+          using var serviceController = new System.ServiceProcess.ServiceController(TargetModuleName);
           // Reading Status throws when the service does not exist; the outer catch logs it as not
           // started and the batch goes on with the next module.
           try
           {
             // A running service is decremented here and the else branch below logs it as already
             // running.
-            if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Running)
+            if (serviceController.Status == System.ServiceProcess.ServiceControllerStatus.Running)
             {
               ServiceCount -= 1;
             }
             // Services in other states, such as StartPending or Paused, are neither started nor
             // counted, which leaves the batch failing.
-            if (rpcModule.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
+            if (serviceController.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
             {
               try
               {
-                rpcModule.Start();
+                serviceController.Start();
                 System.TimeSpan Delay = new System.TimeSpan(0,0,90);
-                rpcModule.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, Delay);
+                serviceController.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, Delay);
                 Logger.WriteLogEntry("Starting runtime service '" + TargetModuleName + "'");
                 // Only a service that reached Running counts toward success.
                 ServiceCount -= 1;
@@ -346,17 +346,17 @@ namespace MiviLor.ServiceHelper
           else
           {
             // Standard
-            using (ManagementObject o = new ManagementObject(new ManagementPath("Win32_Service.Name='" + TargetModuleName + "'")))
+            using (ManagementObject service = new ManagementObject(new ManagementPath("Win32_Service.Name='" + TargetModuleName + "'")))
             {
               // Win32_Service.Change takes 11 positional arguments; null leaves that setting
               // unchanged, so only the start name and password change.
-              object[] oArgs = new object[] { /*displayName*/ null, /*pathName*/ null, /*serviceType*/ null, /*errorControl*/ null, /*startMode*/ null, /*desktopInteract*/ null
+              object[] changeArguments = new object[] { /*displayName*/ null, /*pathName*/ null, /*serviceType*/ null, /*errorControl*/ null, /*startMode*/ null, /*desktopInteract*/ null
                                              , /*startName*/userName, /*startPassword*/userPassword, /*loadOrderGroup*/null, /*loadOrderGroupDependencies*/ null, /*serviceDependencies*/ null };
               try
               {
                 // InvokeMethod returns the WMI status code rather than throwing for many failures,
                 // so only a return value of 0 counts the change as done.
-                if (System.Convert.ToUInt32(o.InvokeMethod("Change", oArgs)) == 0)
+                if (System.Convert.ToUInt32(service.InvokeMethod("Change", changeArguments)) == 0)
                 {
                   Logger.WriteLogEntry("Changing 'Identity' for runtime service '" + TargetModuleName + "'");
                   ServiceCount -= 1;

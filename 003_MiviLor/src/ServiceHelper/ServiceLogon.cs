@@ -115,7 +115,7 @@ namespace MiviLor.ServiceHelper
       public IList<string> GetRights(string accountName)
       {
         IList<string> rightsList = new List<string>();
-        string sSubKey = string.Empty;
+        string errorDetail = string.Empty;
         long ret = 0;
         IntPtr sid = IntPtr.Zero;
         int sidSize = 0;
@@ -133,7 +133,7 @@ namespace MiviLor.ServiceHelper
         if (!LookupAccountName(String.Empty, accountName, sid, ref sidSize, domainName, ref nameSize, ref accountType))
         {
           ret = Marshal.GetLastWin32Error();
-          sSubKey = "LookupAccountName failed: " + ret.ToString();
+          errorDetail = "LookupAccountName failed: " + ret.ToString();
         }
         else
         {
@@ -148,7 +148,7 @@ namespace MiviLor.ServiceHelper
           ret = LsaNtStatusToWinError(unchecked((int)LsaOpenPolicy(ref systemName, ref objectAttributes, Access, out policyHandle)));
           if (ret != 0)
           {
-            sSubKey = string.Format("OpenPolicy failed: {0}.", ret);
+            errorDetail = string.Format("OpenPolicy failed: {0}.", ret);
           }
           else
           {
@@ -156,7 +156,7 @@ namespace MiviLor.ServiceHelper
             
             if (ret != 0)
             {
-              sSubKey = string.Format("LsaAddAccountRights failed: {0}", ret);
+              errorDetail = string.Format("LsaAddAccountRights failed: {0}", ret);
             }
 
             // Rights come back as a contiguous array of LSA_UNICODE_STRING, so the pointer steps
@@ -180,7 +180,7 @@ namespace MiviLor.ServiceHelper
 
         if (ret > 0)
         {
-          Logger.WriteLogEntry(string.Format("Enabling 'Log on as Service' failed, error code {0}, detail: {1}", ret, sSubKey));
+          Logger.WriteLogEntry(string.Format("Enabling 'Log on as Service' failed, error code {0}, detail: {1}", ret, errorDetail));
         }
         return rightsList;
       }
@@ -194,7 +194,7 @@ namespace MiviLor.ServiceHelper
       try
       {
         long ret = 0;
-        string sSubKey = string.Empty;
+        string errorDetail = string.Empty;
 
         IntPtr sid = IntPtr.Zero;
         int sidSize = 0;
@@ -211,7 +211,7 @@ namespace MiviLor.ServiceHelper
         if (!LookupAccountName(String.Empty, accountName, sid, ref sidSize, domainName, ref nameSize, ref accountType))
         {
           ret = Marshal.GetLastWin32Error();
-          sSubKey = string.Format("LookupAccountName failed: {0}", ret);
+          errorDetail = string.Format("LookupAccountName failed: {0}", ret);
         }
         else
         {
@@ -219,18 +219,18 @@ namespace MiviLor.ServiceHelper
           IntPtr policyHandle = IntPtr.Zero;
 
           LSA_OBJECT_ATTRIBUTES objectAttributes = CreateLSAObject();
-          uint u = LsaOpenPolicy(ref systemName, ref objectAttributes, Access, out policyHandle);
+          uint openPolicyStatus = LsaOpenPolicy(ref systemName, ref objectAttributes, Access, out policyHandle);
           // A uint is always >= 0, and NTSTATUS error codes have the high bit set, so any error
           // takes the else branch and becomes int.MaxValue.
-          if (u >= 0 && u <= int.MaxValue)
+          if (openPolicyStatus >= 0 && openPolicyStatus <= int.MaxValue)
           {
-            ret = LsaNtStatusToWinError(Convert.ToInt32(u));
+            ret = LsaNtStatusToWinError(Convert.ToInt32(openPolicyStatus));
           }
           else ret = int.MaxValue;
 
           if (ret != 0)
           {
-            sSubKey = string.Format("OpenPolicy failed: {0} ", ret);
+            errorDetail = string.Format("OpenPolicy failed: {0} ", ret);
           }
           else
           {
@@ -246,7 +246,7 @@ namespace MiviLor.ServiceHelper
             Marshal.FreeHGlobal(privileges[0].Buffer);
             if (ret != 0)
             {
-              sSubKey = string.Format("LsaAddAccountRights failed: {0}", ret);
+              errorDetail = string.Format("LsaAddAccountRights failed: {0}", ret);
             }
 
             LsaClose(policyHandle);
@@ -259,7 +259,7 @@ namespace MiviLor.ServiceHelper
         // value above zero.
         if (ret > 0)
         {
-          Logger.WriteLogEntry("Enabling 'Log on as Service' failed to add right " + privilegeName + " to " + accountName + ". Error detail:" + sSubKey);
+          Logger.WriteLogEntry("Enabling 'Log on as Service' failed to add right " + privilegeName + " to " + accountName + ". Error detail:" + errorDetail);
           return false;
         }
         else

@@ -23,8 +23,7 @@ namespace MiviLor.Validators
 
             _ = WriteLogEntry("SQLServer User Name: '" + userName + "'");
             _ = WriteLogEntry("SQLServer Instance Name: '" + sqlInstance + "'");
-            // Both strings are passed with their full lengths. The meaning of the 0 argument is
-            // not shown here.
+            // Both strings are passed with their full lengths; 0 keeps the default connect timeout.
             if (sqlValidator.ValidateDatabase(userName, userName.Length, sqlInstance, sqlInstance.Length, 0, ref errMsg) == false)
             {
                 _ = WriteLogEntry("Validating selected login failed ");

@@ -16,7 +16,7 @@ namespace MiviLor.Validators
     public static class ValidateUserAdmin
     {
         /// <summary>
-		/// PrinCipalContext Local Machine - Auto handles the Domain.Name so only use username.xxxx
+		/// PrincipalContext Local Machine - Auto handles the Domain.Name so only use username.xxxx
 		/// </summary>
 		/// <param name="userName"></param>
 		/// <returns></returns>
@@ -64,7 +64,7 @@ namespace MiviLor.Validators
             }
         }
         /// <summary>
-		/// PrinCipalContext Domain 
+		/// PrincipalContext Domain 
 		/// </summary>
 		/// <param name="userName"></param>
 		/// <returns></returns>
@@ -107,7 +107,7 @@ namespace MiviLor.Validators
             }
         }
         /// <summary>
-		/// PrinCipalContext Local Machine
+		/// PrincipalContext Local Machine
 		/// </summary>
 		/// <param name="userName"></param>
 		/// <returns></returns>
@@ -158,7 +158,7 @@ namespace MiviLor.Validators
         }
 
         /// <summary>
-        /// PrinCipalContext Local Machine Credentials
+        /// PrincipalContext Local Machine Credentials
         /// 
         /// this version requires a valid local password
         /// </summary>
