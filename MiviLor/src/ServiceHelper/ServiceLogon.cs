@@ -242,7 +242,7 @@ namespace MiviLor.ServiceHelper
             privileges[0].Length = (UInt16)(privilegeName.Length * UnicodeEncoding.CharSize);
             privileges[0].MaximumLength = (UInt16)((privilegeName.Length + 1) * UnicodeEncoding.CharSize);
 
-            ret = LsaNtStatusToWinError(Convert.ToInt32(LsaAddAccountRights(policyHandle, sid, privileges, 1)));
+            ret = LsaNtStatusToWinError(LsaAddAccountRights(policyHandle, sid, privileges, 1));
             Marshal.FreeHGlobal(privileges[0].Buffer);
             if (ret != 0)
             {
@@ -270,7 +270,7 @@ namespace MiviLor.ServiceHelper
       }
       catch(System.Exception ex)
       {
-        Logger.WriteLogEntry(string.Format("ServiceLogon.SetRight FAILED with an EXCEPTION: " + ex.Message));
+        Logger.WriteLogEntry("ServiceLogon.SetRight FAILED with an EXCEPTION: " + ex.Message);
         return false;
       }
     }
